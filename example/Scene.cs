@@ -14,7 +14,6 @@ public static class Scene
 {
     public const int groundLayer = 8;
     public static readonly Dictionary<string, Button> buttons = new Dictionary<string, Button>();
-    static Transform ui;
 
     public class Button
     {
@@ -26,10 +25,12 @@ public static class Scene
         {
             if (!gameObject.activeInHierarchy || !shown())
             {
-                Console.WriteLine("The " + gameObject.name + " button is not shown.");
+                Console.WriteLine("The button " + gameObject.name + " is not shown.");
                 return;
             }
+            // The click's frame, then one more, so that a scene the click loads has started.
             onClick();
+            Frame();
             Frame();
         }
     }
@@ -121,7 +122,7 @@ public static class Scene
 
     static void BuildUI(GameManager game, AdsManager ads, UpgradesManager shop, PlayerController control)
     {
-        ui = Make("UI", null).transform;
+        Transform ui = Make("UI", null).transform;
         game.ui = ui.gameObject.AddComponent<Animator>();
         game.curLevel = Label("CurLevel", ui);
         game.nextLevel = Label("NextLevel", ui);
@@ -329,7 +330,7 @@ public static class Scene
             Console.WriteLine("Animator " + animator.name + ": state " + (animator.state ?? "none")
                 + string.Concat(animator.bools.Select(pair => ", " + pair.Key + " " + pair.Value)));
         }
-        foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t != ui))
+        foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
         {
             ShowObject(root, "");
         }

@@ -244,7 +244,6 @@ public class JobTests
         Assert.Equal("LevelUp", game.levelAnim.state);
 
         Play.Press("next");
-        Scene.Frame();
         Assert.NotSame(game, GameManager.Instance);
         Assert.Equal("4", GameManager.Instance.curLevel.text);
         Assert.Equal("20", GameManager.Instance.scoreText.text);
@@ -312,7 +311,6 @@ public class JobTests
         Assert.InRange(PlayerPrefs.GetFloat("adTimer"), 58.2f, 59);
         Play.Run(0.5f);
         Play.Press("next");
-        Scene.Frame();
 
         game = Play.Track();
         game.Hut.transform.position = new Vector3(0, -15, 12);
