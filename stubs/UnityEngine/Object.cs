@@ -236,9 +236,14 @@ namespace UnityEngine
             routines.RemoveAll(r => !r.owner.gameObject.activeInHierarchy);
         }
 
+        // Awake runs once an object is first active; while a scene is being built it waits for the build.
         internal static void Wake()
         {
-            for (int i = 0; i < all.Count && !loading; i++)
+            if (loading)
+            {
+                return;
+            }
+            for (int i = 0; i < all.Count; i++)
             {
                 if (!all[i].awake && all[i].gameObject.activeInHierarchy)
                 {

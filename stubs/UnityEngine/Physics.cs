@@ -84,7 +84,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
+        int value;
 
         public static implicit operator int(LayerMask mask)
         {

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class Camera : Component
     {
-        public float fieldOfView = 60;
+        internal float fieldOfView = 60;
         public float nearClipPlane = 0.3f;
 
         public static Camera main

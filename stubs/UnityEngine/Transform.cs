@@ -9,7 +9,7 @@ namespace UnityEngine
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        internal Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent
@@ -30,7 +30,7 @@ namespace UnityEngine
             return children[index];
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); }
         }
