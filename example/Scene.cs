@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 // that GameManager spawns from. Frame runs the engine's loop at 60 frames a second of game time.
 public static class Scene
 {
-    public const int groundLayer = 8;
+    const int groundLayer = 8;
     public static readonly Dictionary<string, Button> buttons = new Dictionary<string, Button>();
 
     public class Button
@@ -257,13 +257,12 @@ public static class Scene
         return made;
     }
 
-    static T AddCollider<T>(GameObject owner, Vector3 center, Vector3 size, bool trigger) where T : Collider, new()
+    static void AddCollider<T>(GameObject owner, Vector3 center, Vector3 size, bool trigger) where T : Collider, new()
     {
         T collider = owner.AddComponent<T>();
         collider.center = center;
         collider.size = size;
         collider.isTrigger = trigger;
-        return collider;
     }
 
     // A platform's walkable top is a child on the ground layer, at the top of the platform's height.

@@ -255,25 +255,27 @@ namespace UnityEngine
 
         internal static void UpdateAll()
         {
-            foreach (MonoBehaviour behaviour in all.ToArray())
+            foreach (MonoBehaviour behaviour in all.ToArray().Where(b => b.gameObject.activeInHierarchy))
             {
-                if (!behaviour.started && behaviour.gameObject.activeInHierarchy)
-                {
-                    behaviour.started = true;
-                    behaviour.Call("Start");
-                }
+                behaviour.StartOnce();
             }
             foreach (MonoBehaviour behaviour in all.ToArray())
             {
                 if (behaviour.gameObject.activeInHierarchy)
                 {
-                    if (!behaviour.started)
-                    {
-                        behaviour.started = true;
-                        behaviour.Call("Start");
-                    }
+                    behaviour.StartOnce();
                     behaviour.Call("Update");
                 }
+            }
+        }
+
+        // Start runs once, before the object's first Update; the frame starts every active object before any Update.
+        void StartOnce()
+        {
+            if (!started)
+            {
+                started = true;
+                Call("Start");
             }
         }
 

@@ -106,7 +106,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            foreach (Collider collider in ActiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0))
             {
                 Bounds box = collider.bounds;
                 double enter = double.NegativeInfinity, exit = double.PositiveInfinity;
@@ -144,11 +144,6 @@ namespace UnityEngine
             return new Vector3(axis == 0 ? length : 0, axis == 1 ? length : 0, axis == 2 ? length : 0);
         }
 
-        static List<Collider> ActiveColliders()
-        {
-            return GameObject.all.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).ToList();
-        }
-
         // The smallest overlap of two boxes over the three axes and the axis it lies on; below zero
         // where they are apart.
         static float Overlap(Bounds a, Bounds b, out int axis)
@@ -174,7 +169,7 @@ namespace UnityEngine
 
         internal static void Step(float deltaTime)
         {
-            foreach (Rigidbody body in GameObject.all.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Rigidbody>()).Where(b => !b.isKinematic).ToList())
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>().Where(b => !b.isKinematic))
             {
                 if (body.useGravity)
                 {
@@ -183,11 +178,11 @@ namespace UnityEngine
                 body.transform.position = body.transform.position + body.velocity * deltaTime;
             }
 
-            List<Collider> colliders = ActiveColliders();
+            Collider[] colliders = Object.FindObjectsOfType<Collider>();
             var now = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < colliders.Length; i++)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                for (int j = i + 1; j < colliders.Length; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
                     Rigidbody bodyA = a.GetComponent<Rigidbody>(), bodyB = b.GetComponent<Rigidbody>();
@@ -243,7 +238,7 @@ namespace UnityEngine
             {
                 return;
             }
-            List<GameObject> hit = ActiveColliders()
+            List<GameObject> hit = Object.FindObjectsOfType<Collider>()
                 .Where(c => c.gameObject != system.gameObject && reach.Any(r => Overlap(r.bounds, c.bounds, out _) >= 0))
                 .Select(c => c.gameObject).Distinct().ToList();
             foreach (GameObject target in hit)

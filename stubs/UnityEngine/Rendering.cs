@@ -2,6 +2,7 @@
 // nothing is drawn; each keeps the values the game's scripts give it, for the host to print.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -12,17 +13,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get
-            {
-                foreach (GameObject candidate in GameObject.all)
-                {
-                    if (candidate.tag == "MainCamera" && candidate.activeInHierarchy && candidate.GetComponent<Camera>() != null)
-                    {
-                        return candidate.GetComponent<Camera>();
-                    }
-                }
-                return null;
-            }
+            get { return FindObjectsOfType<Camera>().FirstOrDefault(camera => camera.tag == "MainCamera"); }
         }
 
         // A screen pixel (x, y) at a depth z in front of the camera, in world space.
@@ -82,7 +73,6 @@ namespace UnityEngine
 
             public float rateOverDistance
             {
-                get { return system.distanceRate; }
                 set { system.distanceRate = value; }
             }
         }
