@@ -24,6 +24,8 @@ public class PlayerController : MonoBehaviour
 
     bool stagger = false;
     bool burning = false;
+    IEnumerator staggerTimer;
+    IEnumerator burnTimer;
     bool spring = false;
     bool removeSpring = false;
     bool moveRight = false;
@@ -324,7 +326,10 @@ public class PlayerController : MonoBehaviour
                 // the knockback does not stack with the sway.
                 if(stagger)
                 {
-                    StopCoroutine(WaitStagger());
+                    if (staggerTimer != null)
+                    {
+                        StopCoroutine(staggerTimer);
+                    }
                     body.velocity = new Vector3(0, body.velocity.y, body.velocity.z);
                     stagger = false;
                     stagParts.Stop();
@@ -623,10 +628,13 @@ public class PlayerController : MonoBehaviour
             hasJumped = true;
             stagParts.Play();
             staggerUIParts.Play();
-            // StopCoroutine with a fresh enumerator does not stop the running instance, so an
-            // earlier timer can end the stagger early.
-            StopCoroutine(WaitStagger());
-            StartCoroutine(WaitStagger());
+            // The running timer is stopped so that it can't end the new stagger early.
+            if (staggerTimer != null)
+            {
+                StopCoroutine(staggerTimer);
+            }
+            staggerTimer = WaitStagger();
+            StartCoroutine(staggerTimer);
             body.velocity = new Vector3(0, 0, body.velocity.z);
             if (transform.position.x > obj.position.x)
             {
@@ -662,8 +670,12 @@ public class PlayerController : MonoBehaviour
             burning = true;
             burnParts.Play();
             burninUIParts.Play();
-            StopCoroutine(WaitBurn());
-            StartCoroutine(WaitBurn());
+            if (burnTimer != null)
+            {
+                StopCoroutine(burnTimer);
+            }
+            burnTimer = WaitBurn();
+            StartCoroutine(burnTimer);
             hasJumped = true;
         }
     }
@@ -690,7 +702,12 @@ public class PlayerController : MonoBehaviour
                 burning = true;
                 burnParts.Play();
                 burninUIParts.Play();
-                StartCoroutine(WaitBurn());
+                if (burnTimer != null)
+                {
+                    StopCoroutine(burnTimer);
+                }
+                burnTimer = WaitBurn();
+                StartCoroutine(burnTimer);
             }
         }
     }
