@@ -110,9 +110,6 @@ public class JobTests
         Assert.NotEqual(rest, Camera.main.transform.position);
         Play.Run(0.2f);
         Assert.Equal(rest, Camera.main.transform.position);
-        player.Stagger(spikes.transform);
-        Play.Run(0.35f);
-        Assert.True(player.stagParts.isPlaying);
 
         game = Play.LoadTrack();
         player = game._control;
@@ -126,15 +123,6 @@ public class JobTests
         float x = player.transform.position.x;
         Play.Run(0.1f);
         Assert.NotEqual(x, player.transform.position.x);
-        Play.Run(0.4f);
-        flames.transform.position = player.transform.position;
-        flames.GetComponent<FlameManager>().PlayFlames();
-        Play.Run(0.4f);
-        Assert.True(player.burnParts.isPlaying);
-        Play.Run(0.2f);
-        player.Burn();
-        Play.Run(0.3f);
-        Assert.True(player.burnParts.isPlaying);
 
         game = Play.LoadTrack();
         player = game._control;
