@@ -591,9 +591,9 @@ public class GameManager : MonoBehaviour
                 int rand = Random.Range(0, enemies.Count - 1);
                 if (enemies[rand].enemies.Count == 0)
                 {
-                    GameObject GameObject = Instantiate(enemies[rand].Enemy, transform.position, Quaternion.identity);
-                    GameObject.GetComponent<EnemyManager>().Player = Player;
-                    enemies[rand].enemies.Add(GameObject);
+                    GameObject Enemy = Instantiate(enemies[rand].Enemy, transform.position, Quaternion.identity);
+                    Enemy.GetComponent<EnemyManager>().Player = Player;
+                    enemies[rand].enemies.Add(Enemy);
                 }
                 if (enemies[rand].enemies.Count > 0)
                 {
@@ -610,9 +610,9 @@ public class GameManager : MonoBehaviour
                 int rand = Random.Range(0, enemies.Count);
                 if (enemies[rand].enemies.Count == 0)
                 {
-                    GameObject GameObject = Instantiate(enemies[rand].Enemy, transform.position, Quaternion.identity);
-                    GameObject.GetComponent<EnemyManager>().Player = Player;
-                    enemies[rand].enemies.Add(GameObject);
+                    GameObject Enemy = Instantiate(enemies[rand].Enemy, transform.position, Quaternion.identity);
+                    Enemy.GetComponent<EnemyManager>().Player = Player;
+                    enemies[rand].enemies.Add(Enemy);
                 }
                 if (enemies[rand].enemies.Count > 0)
                 {
