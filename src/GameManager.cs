@@ -423,8 +423,8 @@ public class GameManager : MonoBehaviour
     }
     private void SpawnEquips()
     {
-        // Each piece of gear first appears for certain at its unlock level (shield 4, axe 10,
-        // armor 22) and afterwards with about a 25% or 35% chance, as p runs 0 to 100 inclusive.
+        // Each piece of gear first appears for certain at its unlock level (armor 4, axe 10,
+        // shield 22) and afterwards with about a 25% or 35% chance, as p runs 0 to 100 inclusive.
         if (Level >= 4)
         {
             int p = Random.Range(0, 101);
@@ -432,9 +432,9 @@ public class GameManager : MonoBehaviour
             {
                 if (equips[0].equips.Count == 0)
                 {
-                    GameObject Shield = Instantiate(equips[0].Equip, transform.position, Quaternion.identity);
-                    Shield.GetComponent<EquipsManager>().Player = Player;
-                    equips[0].equips.Add(Shield);
+                    GameObject Armor = Instantiate(equips[0].Equip, transform.position, Quaternion.identity);
+                    Armor.GetComponent<EquipsManager>().Player = Player;
+                    equips[0].equips.Add(Armor);
                 }
                 if (equips[0].equips.Count > 0)
                 {
@@ -453,9 +453,9 @@ public class GameManager : MonoBehaviour
             {
                 if (equips[1].equips.Count == 0)
                 {
-                    GameObject Armor = Instantiate(equips[1].Equip, transform.position, Quaternion.identity);
-                    Armor.GetComponent<EquipsManager>().Player = Player;
-                    equips[1].equips.Add(Armor);
+                    GameObject Shield = Instantiate(equips[1].Equip, transform.position, Quaternion.identity);
+                    Shield.GetComponent<EquipsManager>().Player = Player;
+                    equips[1].equips.Add(Shield);
                 }
                 if (equips[1].equips.Count > 0)
                 {
